@@ -1,0 +1,41 @@
+using Branovia.BitcoinDealer.App.Currencies;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Branovia.BitcoinDealer.App.Stats
+{
+	public class StatsCurrencyView : MonoBehaviour
+	{
+		[SerializeField] private Button _iconImageButton;
+		[SerializeField] private Image _highlightImage;
+
+		public delegate void CurrencyClickHandler(StatsCurrencyView view, Currency currency);
+
+		private CurrencyClickHandler _onClick;
+		private Currency _currency;
+		
+		private void Start()
+		{
+			// The handler reads the fields at click time, so calling Setup again changes the
+			// target without adding another listener.
+			_iconImageButton.onClick.AddListener(() => { _onClick(this, _currency); });
+		}
+		
+		public void Setup(
+			CurrencySpritesContainer spritesContainer,
+			Currency currency,
+			CurrencyClickHandler onClick)
+		{
+			_currency = currency;
+			_onClick = onClick;
+			
+			// Uses the Image on the button itself as the icon.
+			_iconImageButton.GetComponent<Image>().sprite = spritesContainer.GetBigCurrencySprite(currency);
+		}
+
+		public void SetHighlighted(bool highlighted)
+		{
+			_highlightImage.gameObject.SetActive(highlighted);
+		}
+	}
+}
