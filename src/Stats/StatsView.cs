@@ -6,7 +6,6 @@ using Branovia.BitcoinDealer.App.DataSaving;
 using Branovia.BitcoinDealer.App.Farming;
 using Branovia.BitcoinDealer.App.Shop;
 using Branovia.BitcoinDealer.Library.View;
-using Branovia.BitcoinDealer.Library.View.ListView;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -10,7 +10,6 @@ using Branovia.BitcoinDealer.Library.Collections;
 using Branovia.BitcoinDealer.Library.Data;
 using Branovia.BitcoinDealer.Library.Utils;
 using Branovia.BitcoinDealer.Library.View;
-using Branovia.BitcoinDealer.Library.View.ListView;
 using UnityEngine;
 using UnityEngine.UI;
 using Random = UnityEngine.Random;

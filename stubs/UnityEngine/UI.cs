@@ -12,16 +12,10 @@ public class Button : MonoBehaviour
     public ButtonClickedEvent onClick { get; } = new ButtonClickedEvent();
 }
 
-public class Image : MonoBehaviour
+/// <summary>Base of the visible UI components: their tint.</summary>
+public class Graphic : MonoBehaviour
 {
-    [SerializeField] private Sprite _sprite;
     [SerializeField] private Color _color = Color.white;
-
-    public Sprite sprite
-    {
-        get => _sprite;
-        set => _sprite = value;
-    }
 
     public Color color
     {
@@ -30,7 +24,18 @@ public class Image : MonoBehaviour
     }
 }
 
-public class Text : MonoBehaviour
+public class Image : Graphic
+{
+    [SerializeField] private Sprite _sprite;
+
+    public Sprite sprite
+    {
+        get => _sprite;
+        set => _sprite = value;
+    }
+}
+
+public class Text : Graphic
 {
     [SerializeField] private string _text = "";
 

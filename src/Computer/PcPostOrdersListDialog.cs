@@ -1,0 +1,8 @@
+using Branovia.BitcoinDealer.Library.Dialogs;
+
+namespace Branovia.BitcoinDealer.App.Computer
+{
+    public class PcPostOrdersListDialog : Dialog
+    {
+    }
+}

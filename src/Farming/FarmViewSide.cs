@@ -1,0 +1,8 @@
+namespace Branovia.BitcoinDealer.App.Farming
+{
+    public enum FarmViewSide
+    {
+        Top,
+        Bot,
+    }
+}

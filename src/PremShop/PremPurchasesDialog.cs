@@ -1,0 +1,8 @@
+using Branovia.BitcoinDealer.Library.Dialogs;
+
+namespace Branovia.BitcoinDealer.App.PremShop
+{
+    public class PremPurchasesDialog : Dialog
+    {
+    }
+}
