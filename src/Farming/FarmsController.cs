@@ -131,7 +131,7 @@ namespace Branovia.BitcoinDealer.App.Farming
                             {
                                 // The partial cycle is carried over so the next batch keeps its
                                 // head start instead of restarting from zero.
-                                long reminder = startGameTime % Duration;
+                                long reminder = startGameTime % (Duration * FarmingCount);
                                 long newStartTime = nowGameTime - reminder;
                                 _inventoryFarm.SetStartTime(newStartTime);
                             }
