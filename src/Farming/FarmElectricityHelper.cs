@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Branovia.BitcoinDealer.App.Farming
@@ -14,6 +15,8 @@ namespace Branovia.BitcoinDealer.App.Farming
         private long _storageElectricityUpdateTime;
         
         private float _electricityUpdateTimer;
+
+        private readonly HashSet<int> _drawingSlots = new HashSet<int>();
         
         /// <summary>
         /// Clears only the draw totals; the update times stay until OnLoadingCompleted reloads
@@ -23,11 +26,13 @@ namespace Branovia.BitcoinDealer.App.Farming
         {
             _homeElectricityConsuming = 0;
             _storageElectricityConsuming = 0;
+            _drawingSlots.Clear();
         }
 
         /// <summary>
         /// Loading, adding and switching on all add the rig's draw; removing and switching off
-        /// subtract it, so each call must be matched by its opposite.
+        /// subtract it. A slot's draw counts at most once, so a farm switched off and then removed
+        /// is not subtracted twice.
         /// </summary>
         public void OnFarmLoaded(int slot, FarmTypeItem farmTypeItem)
         {
@@ -67,7 +72,7 @@ namespace Branovia.BitcoinDealer.App.Farming
 
         private void ChangeElectricityUsage(int slot, bool sign, FarmTypeItem farmTypeItem)
         {
-            if (farmTypeItem == null)
+            if (farmTypeItem == null || !(sign ? _drawingSlots.Add(slot) : _drawingSlots.Remove(slot)))
             {
                 return;
             }
@@ -115,8 +120,8 @@ namespace Branovia.BitcoinDealer.App.Farming
             // micro-Wh; example: 1e6 micro-W for one hour gives 1e6 micro-Wh.
             long electricity = (long)(((double)gameTimeInterval / 36000000000) * electricityConsumtion);
             // When the result truncates to zero, the update time stays put, so short intervals add
-            // up instead of being lost.
-            if (electricity > 0)
+            // up instead of being lost; with no draw there is nothing to add up, so time moves on.
+            if (electricity > 0 || electricityConsumtion == 0)
             {
                 ElectricityUtils.AddUsedCount (counterType, electricity);
                 ElectricityUtils.SetUpdateTime(counterType, nowGameTime);

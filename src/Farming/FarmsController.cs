@@ -281,7 +281,8 @@ namespace Branovia.BitcoinDealer.App.Farming
 
                 _slotDatas[slot] = data;
 
-                _electricityHelper.OnFarmLoaded(slot, data.FarmTypeItem);
+                // Only a working farm draws; a switched-off one is added when switched on.
+                _electricityHelper.OnFarmLoaded(slot, inventoryFarm != null && inventoryFarm.IsWorking() ? data.FarmTypeItem : null);
             }
 
             _electricityHelper.OnLoadingCompleted();
