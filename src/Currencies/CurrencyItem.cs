@@ -45,6 +45,8 @@ namespace Branovia.BitcoinDealer.App.Currencies
         {
             var items = new[]
             {
+                // A farm saved before it had a currency holds None until FarmsController gives it one.
+                new CurrencyItem(Currency.None, 0, "none", null),
                 new CurrencyItem(Currency.Bitcoin, 5, "bitcoin", "BTC"),
                 new CurrencyItem(Currency.Ethereum, 4, "ethereum", "ETH"),
                 new CurrencyItem(Currency.Litecoin, 2, "litecoin", "LTC"),
