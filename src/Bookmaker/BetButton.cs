@@ -14,5 +14,10 @@ namespace Branovia.BitcoinDealer.App.Bookmaker
         [SerializeField]
         private Currency _currency;
 
+        private void Start()
+        {
+            GetComponent<Button>().onClick.AddListener(() => FindObjectOfType<BitcoinDialogContainer>().ShowBetDialog(_currency));
+        }
+
     }
 }
