@@ -253,9 +253,8 @@ namespace Branovia.BitcoinDealer.App.Bookmaker
                     Debug.Log(www.downloadHandler.text);
 					long rate;
 					// The returned candle must lie within 20 minutes of the settlement time for
-					// minute data, or 20 hours for hour data. 60,000,000 ticks is 6 seconds, so 20
-					// * 60,000,000 = 1,200,000,000 ticks, which is 2 minutes.
-					if (BetUtils.GetRateFromJsonData(www.downloadHandler.text, _bet.GetStartTime() + _bet.Duration, (minutes ? 20L : 20L*60L) * 60000000, out rate))
+					// minute data, or 20 hours for hour data; one minute is 600,000,000 ticks.
+					if (BetUtils.GetRateFromJsonData(www.downloadHandler.text, _bet.GetStartTime() + _bet.Duration, (minutes ? 20L : 20L*60L) * 600000000, out rate))
 					{
 						if (rate > 0)
 						{
