@@ -184,14 +184,6 @@ public class MonoBehaviour : Behaviour
 
     public Coroutine StartCoroutine(IEnumerator routine) => EngineHost.StartCoroutine(this, routine);
 
-    public void StopCoroutine(Coroutine routine)
-    {
-        if (routine != null)
-        {
-            routine.Done = true;
-        }
-    }
-
     public void StopAllCoroutines() => EngineHost.StopCoroutines(this);
 
     public void InvokeRepeating(string methodName, float time, float repeatRate) =>
@@ -224,10 +216,6 @@ public class Transform : Component
         get => _parent;
         set => SetParent(value);
     }
-
-    public int childCount => Children.Count;
-
-    public Transform GetChild(int index) => Children[index];
 
     public void SetParent(Transform parent, bool worldPositionStays = true) =>
         EngineHost.Reparent(this, parent, worldPositionStays);

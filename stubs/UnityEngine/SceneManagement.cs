@@ -16,8 +16,7 @@ public struct Scene
 
 public enum LoadSceneMode
 {
-    Single,
-    Additive
+    Single
 }
 
 public static class SceneManager
@@ -40,6 +39,4 @@ public static class SceneManager
 
     /// <summary>Loads the scene at the start of the next frame, as Unity does.</summary>
     public static void LoadScene(string sceneName) => EngineHost.QueueScene(sceneName);
-
-    public static Scene GetActiveScene() => Active;
 }

@@ -19,23 +19,8 @@ public struct Vector2
         this.y = y;
     }
 
-    public static Vector2 zero => new Vector2(0, 0);
-    public static Vector2 one => new Vector2(1, 1);
-
-    public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
-    public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
-    public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
-    public static Vector2 operator *(float d, Vector2 a) => a * d;
-    public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
-    public static bool operator ==(Vector2 a, Vector2 b) => (a - b).SqrMagnitude() < 9.99999944E-11f;
-    public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
     public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
     public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
-
-    public static Vector2 Lerp(Vector2 a, Vector2 b, float t) => a + (b - a) * Mathf.Clamp01(t);
-    public static float Distance(Vector2 a, Vector2 b) => MathF.Sqrt((a - b).SqrMagnitude());
-
-    private float SqrMagnitude() => x * x + y * y;
     public override bool Equals(object other) => other is Vector2 v && x.Equals(v.x) && y.Equals(v.y);
     public override int GetHashCode() => HashCode.Combine(x, y);
     public override string ToString() => Format.Of("({0:F2}, {1:F2})", x, y);
@@ -58,21 +43,13 @@ public struct Vector3
     {
     }
 
-    public static Vector3 zero => new Vector3(0, 0, 0);
     public static Vector3 one => new Vector3(1, 1, 1);
 
     public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
     public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
     public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
-    public static Vector3 operator *(float d, Vector3 a) => a * d;
-    public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
-    public static bool operator ==(Vector3 a, Vector3 b) => (a - b).SqrMagnitude() < 9.99999944E-11f;
-    public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
 
     public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => a + (b - a) * Mathf.Clamp01(t);
-    public static float Distance(Vector3 a, Vector3 b) => MathF.Sqrt((a - b).SqrMagnitude());
-
-    private float SqrMagnitude() => x * x + y * y + z * z;
     public override bool Equals(object other) => other is Vector3 v && x.Equals(v.x) && y.Equals(v.y) && z.Equals(v.z);
     public override int GetHashCode() => HashCode.Combine(x, y, z);
     public override string ToString() => Format.Of("({0:F2}, {1:F2}, {2:F2})", x, y, z);
@@ -162,12 +139,7 @@ public static class Mathf
     public static int CeilToInt(float f) => (int)Math.Ceiling(f);
     public static int RoundToInt(float f) => (int)Math.Round(f);
     public static float Min(float a, float b) => a < b ? a : b;
-    public static int Min(int a, int b) => a < b ? a : b;
-    public static float Max(float a, float b) => a > b ? a : b;
-    public static int Max(int a, int b) => a > b ? a : b;
     public static float Abs(float f) => Math.Abs(f);
-    public static int Abs(int value) => Math.Abs(value);
-    public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
 }
 
 public static class Random
@@ -188,7 +160,6 @@ public static class Time
     internal static double Now;
 
     public static float deltaTime { get; internal set; }
-    public static float time => (float)Now;
 }
 
 public static class Debug
@@ -228,9 +199,9 @@ public static class Application
 public static class PlayerPrefs
 {
     private static string _file;
-    private static Dictionary<string, object> _values;
+    private static Dictionary<string, string> _values;
 
-    private static Dictionary<string, object> Values
+    private static Dictionary<string, string> Values
     {
         get
         {
@@ -238,33 +209,18 @@ public static class PlayerPrefs
             if (_values == null || file != _file)
             {
                 _file = file;
-                _values = new Dictionary<string, object>();
-                if (File.Exists(file))
-                {
-                    using var json = JsonDocument.Parse(File.ReadAllText(file));
-                    foreach (var property in json.RootElement.EnumerateObject())
-                    {
-                        _values[property.Name] = property.Value.ValueKind == JsonValueKind.Number
-                            ? property.Value.GetInt32()
-                            : property.Value.GetString();
-                    }
-                }
+                _values = File.Exists(file)
+                    ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(file))
+                    : new Dictionary<string, string>();
             }
             return _values;
         }
     }
 
     public static string GetString(string key, string defaultValue = "") =>
-        Values.TryGetValue(key, out var value) && value is string s ? s : defaultValue;
+        Values.TryGetValue(key, out var value) ? value : defaultValue;
 
     public static void SetString(string key, string value) => Values[key] = value ?? "";
-
-    public static int GetInt(string key, int defaultValue = 0) =>
-        Values.TryGetValue(key, out var value) && value is int i ? i : defaultValue;
-
-    public static void SetInt(string key, int value) => Values[key] = value;
-    public static bool HasKey(string key) => Values.ContainsKey(key);
-    public static void DeleteKey(string key) => Values.Remove(key);
 
     public static void Save()
     {
@@ -344,7 +300,6 @@ public static class Input
 
     public static Vector3 mousePosition { get; internal set; }
     public static bool GetMouseButtonDown(int button) => button == 0 && Held && !WasHeld;
-    public static bool GetMouseButton(int button) => button == 0 && Held;
     public static bool GetMouseButtonUp(int button) => button == 0 && !Held && WasHeld;
 }
 
