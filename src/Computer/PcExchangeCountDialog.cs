@@ -17,12 +17,15 @@ namespace Branovia.BitcoinDealer.App.Computer
         }
 
         [SerializeField]
+        private LocalizedText _typeText;
+        [SerializeField]
         private LocalizedText _nameText;
         [SerializeField]
         private LocalizedText _rateText;
 
         public void SetupExchangeDialog(Currency currency, Type type, long rate)
         {
+            _typeText.SetText(type == Type.Buy ? "PcExchangeCountDialog_buy" : "PcExchangeCountDialog_sell");
             _nameText.SetText(CurrencyItem.Items[currency].NameKey);
             _rateText.SetText("money_format", rate);
         }

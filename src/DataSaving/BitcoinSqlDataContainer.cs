@@ -53,14 +53,14 @@ namespace Branovia.BitcoinDealer.App.DataSaving
                           .FirstOrDefault(p => p.IsDefined(typeof(PrimaryKeyAttribute), true))
                       ?? throw new ArgumentException(type.Name + " has no [PrimaryKey] property", nameof(bound));
 
-            var args = new List<object> { ToSqlValue(key.GetValue(bound)) };
+            var args = new List<object> { key.GetValue(bound) };
             var sql = "DELETE FROM " + Quote(type.Name) + " WHERE " + Quote(key.Name) + (inclusive ? " <= " : " < ") + "@p0";
             if (conditions != null)
             {
                 foreach (var condition in conditions)
                 {
                     sql += " AND " + Quote(condition.Item1) + " = @p" + args.Count;
-                    args.Add(ToSqlValue(condition.Item2));
+                    args.Add(condition.Item2);
                 }
             }
             _manager.Execute(sql, args.ToArray());
@@ -72,11 +72,6 @@ namespace Branovia.BitcoinDealer.App.DataSaving
             {
                 _manager.DeleteAll(type);
             }
-        }
-
-        private static object ToSqlValue(object value)
-        {
-            return value is Enum ? Convert.ToInt64(value) : value;
         }
 
         private static string Quote(string name)
