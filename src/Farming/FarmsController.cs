@@ -435,6 +435,11 @@ namespace Branovia.BitcoinDealer.App.Farming
 
         public void SetFarmWorking(int slot, bool working)
         {
+            // A farm stopped by spending its working money draws no more power.
+            if (!working)
+            {
+                _electricityHelper.OnFarmSwitchedOff(slot, _slotDatas[slot].FarmTypeItem);
+            }
             _viewsController?.SetFarmWorking(slot, working);
         }
 

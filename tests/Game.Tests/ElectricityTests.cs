@@ -133,5 +133,19 @@ namespace Branovia.BitcoinDealer.Tests
             Pass(Hour);
             Assert.InRange(GetUsedCountMicroWH(CounterType.Home), 1200000000, 1201000000);
         }
+
+        [Fact]
+        public void ASpentFarmStopsDrawing()
+        {
+            LaunchWithRates();
+            var farm = Farm(FarmType.Type1, 1);
+            farm.SetWorkingMoneyLeft(1);
+            Pass(Hour);
+            EngineHost.RunFrames(21);
+            long used = GetUsedCountMicroWH(CounterType.Home);
+            Pass(Hour);
+            Assert.False(farm.IsWorking());
+            Assert.Equal(used, GetUsedCountMicroWH(CounterType.Home));
+        }
     }
 }
