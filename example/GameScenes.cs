@@ -103,7 +103,7 @@ namespace Branovia.BitcoinDealer.Example
 
         /// <summary>
         /// A scene of farm slots: its location, the farm views of the given slots, the sprites and
-        /// farm samples, the farmed counts, the electricity counter and the tutorial.
+        /// farm samples, the farmed counts, the electricity counter, the stats button and the tutorial.
         /// </summary>
         public static void BuildFarmScene(Location location, int firstSlot, int lastSlot)
         {
@@ -121,13 +121,13 @@ namespace Branovia.BitcoinDealer.Example
                 count.gameObject.AddComponent<FarmedCurrencyCountView>();
                 EngineHost.SetField(count.GetComponent<FarmedCurrencyCountView>(), "_currency", currency);
             }
+            bool home = location == Location.Home || location == Location.Comp;
             New<ElectricityCounterView>("ElectricityCounter", counter =>
             {
                 counter.gameObject.AddComponent<Image>();
-                EngineHost.SetField(counter, "_counterType", location == Location.Home || location == Location.Comp
-                    ? ElectricityUtils.CounterType.Home
-                    : ElectricityUtils.CounterType.Storage);
+                EngineHost.SetField(counter, "_counterType", home ? ElectricityUtils.CounterType.Home : ElectricityUtils.CounterType.Storage);
             });
+            New<StatsButton>("StatsButton", button => EngineHost.SetField(button, "_type", home ? StatsDialog.Type.Home : StatsDialog.Type.Storage));
             New<TaskAnchor>("ApplyFarmAnchor", anchor => EngineHost.SetField(anchor, "_task", Task.ApplyFarm));
             AddTaskController(Task.ApplyFarm);
         }

@@ -60,6 +60,7 @@ namespace Branovia.BitcoinDealer.Tests
                 });
                 GameScenes.New<BetButton>("Bet" + c, b => EngineHost.SetField(b, "_currency", c));
             }
+            GameScenes.New<BetListButton>("Bets");
             GameScenes.AddSpriteContainers();
         });
 
@@ -166,8 +167,7 @@ namespace Branovia.BitcoinDealer.Tests
             var rise = NewBet(Currency.Bitcoin, BetType.Rise, 100);
             var fall = NewBet(Currency.Bitcoin, BetType.Fall, 100);
             var pending = NewBet(Currency.Bitcoin, BetType.Rise, 100, end: DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 3630);
-            Dialogs.ShowBetListDialog();
-            EngineHost.RunFrame();
+            Click(Find<BetListButton>().GetComponent<Button>());
             var views = Find<BetListDialog>().GetComponentsInChildren<BetListView>();
             Assert.StartsWith("01:00:", ((Text) Field(Field(views[2], "_countdown"), "_text")).text);
             Assert.True(EngineHost.RunUntil(() => rise.Result != BetResult.None && fall.Result != BetResult.None));
@@ -221,7 +221,7 @@ namespace Branovia.BitcoinDealer.Tests
                 NewBet(Currency.Bitcoin, BetType.ExactForecast, 100, 102), NewBet(Currency.Ethereum, BetType.Rise, 99),
                 NewBet(Currency.Dash, BetType.Fall, 101), NewBet(Currency.Monero, BetType.Rise, 99),
             };
-            Dialogs.ShowBetListDialog();
+            Click(Find<BetListButton>().GetComponent<Button>());
             Assert.True(EngineHost.RunUntil(() => bets.Count(b => b.Result != BetResult.None) == 7));
             EngineHost.RunFrames(30);
 
@@ -242,8 +242,7 @@ namespace Branovia.BitcoinDealer.Tests
             NewBet(Currency.Crystals, BetType.Rise, 100, end: later);
             NewBet(Currency.Bitcoin, BetType.Rise, 100, end: later).SetStartTime(0);
 
-            Dialogs.ShowBetListDialog();
-            EngineHost.RunFrame();
+            Click(Find<BetListButton>().GetComponent<Button>());
 
             Assert.Single(Find<BetListDialog>().GetComponentsInChildren<BetListView>());
             Assert.Equal(valid, Assert.Single(BitcoinStaticContainer.BitcoinDataHelper.GetBets()));

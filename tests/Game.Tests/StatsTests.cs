@@ -3,23 +3,29 @@ using Branovia.BitcoinDealer.App;
 using Branovia.BitcoinDealer.App.Currencies;
 using Branovia.BitcoinDealer.App.DataSaving;
 using Branovia.BitcoinDealer.App.Farming;
+using Branovia.BitcoinDealer.App.Map;
 using Branovia.BitcoinDealer.App.Stats;
 using Branovia.BitcoinDealer.App.Tutorial;
 using Branovia.BitcoinDealer.Library.Dialogs;
 using Branovia.BitcoinDealer.Library.View;
 using Branovia.BitcoinDealer.Example;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Branovia.BitcoinDealer.Tests
 {
     public class StatsTests : FarmGameTest
     {
-        private static StatsView[] Show(StatsDialog.Type type)
+        public StatsTests() => RegisterScenes();
+
+        protected override void RegisterScenes() => EngineHost.RegisterScene("Storage", () => GameScenes.BuildFarmScene(Location.Storage, 10, 19));
+
+        private static StatsView[] Show()
         {
-            var dialog = Dialogs.ShowStatsDialog(type, Farms);
+            Click(Find<StatsButton>().GetComponent<Button>());
             EngineHost.RunFrames(2);
-            return dialog.GetComponentsInChildren<StatsView>();
+            return Dialogs.GetComponentsInChildren<StatsDialog>().Last().GetComponentsInChildren<StatsView>();
         }
 
         private static bool Active(Component owner, string field) => ((Component) Field(owner, field)).gameObject.activeSelf;
@@ -43,7 +49,7 @@ namespace Branovia.BitcoinDealer.Tests
             Farm(FarmType.Type1, 12);
             Farm(FarmType.Type1, 10);
 
-            var rows = Show(StatsDialog.Type.Home);
+            var rows = Show();
             Assert.Equal(new[] { "1", "2", "3" }, rows.Select(r => TextOf(r, "_numberText")));
             var row = rows[2];
             Assert.Equal(("0 x 0.01 per hour", "50", "0", "100%"), (TextOf(row, "_currentCurrencyInDayText"),
@@ -71,7 +77,8 @@ namespace Branovia.BitcoinDealer.Tests
             Assert.True(spent.IsWorking() && Active(rows[1], "_offButton"));
             Assert.Contains("PlayOneShot: Sounds/21_repair_sound", EngineHost.Log);
 
-            Assert.Equal(new[] { "1", "3" }, Show(StatsDialog.Type.Storage).Select(r => TextOf(r, "_numberText")));
+            LoadScene("Storage");
+            Assert.Equal(new[] { "1", "3" }, Show().Select(r => TextOf(r, "_numberText")));
         }
 
         private static string Layout(StatsView row) => string.Join("|", row.GetComponentsInChildren<StatsCurrencyLineView>()
@@ -94,7 +101,7 @@ namespace Branovia.BitcoinDealer.Tests
             Farm(FarmType.Type1, 3).SetWorkingMoneyLeft(301);
             Farm(FarmType.Type1, 4).SetWorkingMoneyLeft(300);
 
-            var rows = Show(StatsDialog.Type.Home);
+            var rows = Show();
             Assert.Equal("Bitcoin,Ethereum|Litecoin|Dash,Monero", Layout(rows[0]));
             Assert.Equal("Bitcoin,Ethereum|Litecoin|Dash", Layout(rows[1]));
             Assert.Equal("Bitcoin,Ethereum", Layout(rows[2]));
@@ -122,7 +129,7 @@ namespace Branovia.BitcoinDealer.Tests
             Launch(GameScenes.Home);
             var farm = Spent(FarmType.Type1, 1);
             farm.SetPrice(700);
-            var row = Show(StatsDialog.Type.Home).Single();
+            var row = Show().Single();
             SetMoney(349);
             Repair(row);
             Assert.Equal(new[] { "Not enough money" }, Toasts());

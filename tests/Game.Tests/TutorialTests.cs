@@ -40,7 +40,7 @@ namespace Branovia.BitcoinDealer.Tests
             Click(ButtonOf(Find<InventoryFarmView>(), "_button"));
             Assert.Equal("", ShownViews());
 
-            Dialogs.ShowStatsDialog(StatsDialog.Type.Home, BitcoinStaticContainer.FarmsController);
+            Click(Find<StatsButton>().GetComponent<Button>());
             EngineHost.RunFrames(2);
             Click(ButtonOf(Dialogs.GetComponentsInChildren<StatsCurrencyView>()
                 .Single(view => (Currency) Field(view, "_currency") == Currency.Ethereum), "_iconImageButton"));
