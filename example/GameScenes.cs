@@ -204,6 +204,10 @@ namespace Branovia.BitcoinDealer.Example
             {
                 SetItems(list, Prefab<BetListView>());
             }
+            else if (dialog is PremPurchasesDialog)
+            {
+                SetItems(list, Prefab<LocalizedText>(name => Child<Button>(name, "BuyButton")));
+            }
             else if (dialog is ShopListDialog)
             {
                 SetItems(list, Prefab<ShopFarmView>());

@@ -92,7 +92,7 @@ namespace Branovia.BitcoinDealer.App.Shop
 
 		private void ShowPremShopDialog()
 		{
-			FindObjectOfType<BitcoinDialogContainer>().ShowPremPurchaseDialog();
+			FindObjectOfType<BitcoinDialogContainer>().ShowPremPurchaseDialog().Setup(OnPremBuyClicked);
 		}
 
 		private void ShowShopListDialog()

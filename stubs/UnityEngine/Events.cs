@@ -16,6 +16,8 @@ public class UnityEvent
 
     public void AddListener(UnityAction call) => _listeners.Add(call);
 
+    public void RemoveAllListeners() => _listeners.Clear();
+
     public void Invoke()
     {
         foreach (var listener in _listeners.ToArray())

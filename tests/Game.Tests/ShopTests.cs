@@ -11,6 +11,7 @@ using Branovia.BitcoinDealer.App.Tutorial;
 using Branovia.BitcoinDealer.Example;
 using Branovia.BitcoinDealer.Library.Common;
 using Branovia.BitcoinDealer.Library.Dialogs;
+using Branovia.BitcoinDealer.Library.View;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -177,7 +178,21 @@ namespace Branovia.BitcoinDealer.Tests
         {
             Launch(Shop);
             Button("_premShopButton");
+            var dialog = Find<PremPurchasesDialog>();
+            var reactor = Assert.Single(dialog.GetComponentsInChildren<LocalizedText>());
+            Assert.Equal("Nuclear reactor", reactor.GetComponent<Text>().text);
+            Click(reactor.GetComponentInChildren<Button>());
+            Assert.Equal(new[] { "Error: billing_unavailable" }, Toasts());
+            Assert.False(BitcoinStaticContainer.PremFeaturesState.HasPurchase(PremPurchase.NuclearReactor));
             Assert.NotNull(Find<PremPurchasesDialog>());
+
+            StaticContainer.PremPurchaseHelper.PaysForTests = true;
+            Click(reactor.GetComponentInChildren<Button>());
+            Assert.True(dialog == null);
+            Assert.True(BitcoinStaticContainer.PremFeaturesState.HasPurchase(PremPurchase.NuclearReactor));
+            Assert.Equal("Nuclear reactor", TextOf(Find<PremPurchaseCompletedDialog>(), "_nameText"));
+            LoadScene(GameScenes.Home);
+            Assert.Equal(Color.white, Find<ElectricityCounterView>().GetComponent<Image>().color);
         }
 
         [Fact]
