@@ -41,10 +41,11 @@ namespace Branovia.BitcoinDealer.App.Farming
         private void Update()
         {
             _updateTimer += Time.deltaTime;
-            // Periodic save limits how much in-game time a crash can lose.
+            // Periodic save limits how much game time a crash can lose; it closes the period at
+            // the focus state's rate, as quitting does.
             if (_updateTimer > UPDATE_FREQUENCY)
             {
-                AddInGameTime();
+                OnApplicationQuit();
                 _updateTimer = 0;
             }
         }

@@ -40,7 +40,7 @@ namespace Branovia.BitcoinDealer.App.Farming
 
         /// <summary>
         /// Puts newFarm (or nothing, when null) into the slot and saves the slot state; the old farm
-        /// stops, the new one starts at the current game time.
+        /// stops, the new one starts at the current game time when it has working money left.
         /// </summary>
         public static void SetSlotFarm(FarmSlotState slotState, InventoryFarm newFarm, InventoryFarm oldFarm)
         {
@@ -52,7 +52,7 @@ namespace Branovia.BitcoinDealer.App.Farming
                 StopMine(oldFarm);
             }
 
-            if (newFarm != null)
+            if (newFarm != null && newFarm.GetWorkingMoneyLeft() > 0)
             {
                 StartMine(newFarm, BitcoinStaticContainer.FarmTimeKeeper.GetGameTimer());
             }

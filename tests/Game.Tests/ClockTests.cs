@@ -54,7 +54,7 @@ namespace Branovia.BitcoinDealer.Tests
         }
 
         [Fact]
-        public void ClockSavesEveryFiveSecondsAndClosesThePeriodAtQuitByFocus()
+        public void ClockSavesEveryFiveSecondsAndClosesEachPeriodByFocus()
         {
             Launch();
             long time = GameTime;
@@ -67,8 +67,11 @@ namespace Branovia.BitcoinDealer.Tests
             EngineHost.SendFocus(false);
             time = GameTime;
             Pass(Hour);
-            CloseFor(0);
+            EngineHost.RunFrame(6);
             AssertGrew(time, Hour / 10);
+            Pass(Hour);
+            CloseFor(0);
+            AssertGrew(time, Hour / 5);
         }
 
         [Fact]

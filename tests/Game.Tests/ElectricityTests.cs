@@ -135,7 +135,7 @@ namespace Branovia.BitcoinDealer.Tests
         }
 
         [Fact]
-        public void ASpentFarmStopsDrawing()
+        public void ASpentFarmStopsDrawingAndStaysStoppedInANewSlot()
         {
             LaunchWithRates();
             var farm = Farm(FarmType.Type1, 1);
@@ -145,6 +145,13 @@ namespace Branovia.BitcoinDealer.Tests
             long used = GetUsedCountMicroWH(CounterType.Home);
             Pass(Hour);
             Assert.False(farm.IsWorking());
+            Assert.Equal(used, GetUsedCountMicroWH(CounterType.Home));
+
+            Farms.SetFarmToSlot(1, null);
+            Farms.SetFarmToSlot(3, farm);
+            Assert.False(farm.IsWorking());
+            Relaunch(GameScenes.Home);
+            Pass(Hour);
             Assert.Equal(used, GetUsedCountMicroWH(CounterType.Home));
         }
     }
