@@ -75,7 +75,7 @@ namespace Branovia.BitcoinDealer.App
 
         private IEnumerator RequestRates()
         {
-            var www = UnityWebRequest.Get(RatesUrl);
+            using var www = UnityWebRequest.Get(RatesUrl);
             yield return www.SendWebRequest();
 
             if (www.isNetworkError || www.isHttpError)

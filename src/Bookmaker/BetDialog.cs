@@ -124,8 +124,8 @@ namespace Branovia.BitcoinDealer.App.Bookmaker
             });
             _fallForecastCoefficient.text = 1.35.ToString(CoefficientFormat);
 
-            // The stake's upper limit is the money held when Awake runs. It is not refreshed if
-            // the balance changes later.
+            // The stake's upper limit is the money held; Setup refreshes it each time the dialog
+            // is set up.
             _chooseBetValueView.Setup(1, 0, CurrencyUtils.GetMoneyCount(), null);
             _chooseBetValueView.SetCount(0);
             _chooseBetValueView.OnCountChanged += OnBetValueChanged;
@@ -153,13 +153,13 @@ namespace Branovia.BitcoinDealer.App.Bookmaker
 
             _bet.Currency = currency;
             _bet.SetStartRate(currentRate);
+            _chooseBetValueView.Setup(1, 0, CurrencyUtils.GetMoneyCount(), null);
             _bet.SetBetValue(_chooseBetValueView.Count);
-            // 36,000,000,000 ticks is one hour. The duration is set before the type, while
-            // _bet.BetType may still be ExactForecast from an earlier use. The lock in
-            // SetBetDuration can then refuse the reset, and SetBetType(Rise) does not change the
-            // duration back afterwards.
-            SetBetDuration(36000000000L);
+            // 36,000,000,000 ticks is one hour. The type is set first, since _bet.BetType may
+            // still be ExactForecast from an earlier use and the lock in SetBetDuration would
+            // refuse the reset.
             SetBetType(BetType.Rise);
+            SetBetDuration(36000000000L);
 			_keyboard.HideImmediately();
         }
 

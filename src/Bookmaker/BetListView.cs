@@ -83,12 +83,12 @@ namespace Branovia.BitcoinDealer.App.Bookmaker
 
 		private void OnEnable()
 		{
-            Messenger.AddListener("MessengerKeys_currency_rates_changed", UpdateBetResultView);
+            Messenger.AddListener("MessengerKeys_currency_rates_changed", UpdateRate);
 		}
 
 		private void OnDisable()
 		{           
-            Messenger.RemoveListener("MessengerKeys_currency_rates_changed",UpdateBetResultView);
+            Messenger.RemoveListener("MessengerKeys_currency_rates_changed",UpdateRate);
             // Disabling the view also abandons any pending result download. It restarts only when
             // the countdown ends again.
             StopAllCoroutines();
@@ -245,7 +245,7 @@ namespace Branovia.BitcoinDealer.App.Bookmaker
 
                 Debug.Log("[BetListView] LoadResults : " + requestUrl);
 
-                UnityWebRequest www = UnityWebRequest.Get(requestUrl);
+                using UnityWebRequest www = UnityWebRequest.Get(requestUrl);
 				yield return www.SendWebRequest();
 
 				if (!www.isNetworkError && !www.isHttpError)

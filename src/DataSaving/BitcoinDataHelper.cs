@@ -707,11 +707,11 @@ namespace Branovia.BitcoinDealer.App.DataSaving
             return _officeOrderSlotStates.Values.ToList();
         }
 
-        public OfficePackage GetOfficeOrderSlotState(int id)
+        public OfficeOrderSlotState GetOfficeOrderSlotState(OfficeOrderSlot slot)
         {
-            if (_officePackages.ContainsKey(id))
+            if (_officeOrderSlotStates.ContainsKey(slot))
             {
-                return _officePackages[id];
+                return _officeOrderSlotStates[slot];
             }
             return null;
         }

@@ -165,15 +165,15 @@ namespace Branovia.BitcoinDealer.App.Stats
 				// above the threshold, so the low sprites are used.
 				float progress = (float)_farm.GetWorkingMoneyLeft() / workingMoney;
 				_timeLeftProgress.SetProgress(progress);
-				if (workingMoneyLeft > 0)
+				if (_farm.IsWorking())
 				{
 					_timeLeftProgress.BackImage.sprite = progress > LowProgressThreshold ? _normalBack : _lowBack;
 					_timeLeftProgress.ProgressImage.sprite = progress > LowProgressThreshold ? _normalProgress : _lowProgress;
 				}
 				else
 				{
-					_timeLeftProgress.BackImage.sprite = progress > LowProgressThreshold ? _normalBack : _lowBack;
-					_timeLeftProgress.ProgressImage.sprite = progress > LowProgressThreshold ? _normalProgress : _lowProgress;
+					_timeLeftProgress.BackImage.sprite = _disabledBack;
+					_timeLeftProgress.ProgressImage.sprite = _disabledProgress;
 				}
 				
 				if (_farm.IsWorking())

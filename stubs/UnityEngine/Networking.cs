@@ -16,7 +16,7 @@ public class UnityWebRequestAsyncOperation : AsyncOperation
 {
 }
 
-public class UnityWebRequest
+public class UnityWebRequest : IDisposable
 {
     private static readonly HttpClient Client = new HttpClient();
 
@@ -32,6 +32,11 @@ public class UnityWebRequest
     public bool isHttpError => responseCode >= 400;
 
     public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri);
+
+    // Holds no native buffers here; the response is read in full in SendWebRequest.
+    public void Dispose()
+    {
+    }
 
     public UnityWebRequestAsyncOperation SendWebRequest()
     {

@@ -200,6 +200,11 @@ namespace Branovia.BitcoinDealer.Tests
             Assert.Equal("x1.50 x15.00", shown());
             Assert.Equal(new[] { true }, buttons.Where(b => b.Active).Select(b => b == buttons[5]));
             Assert.Equal(new[] { "An exact rate bet always lasts 24 hours" }, Toasts());
+            Click(ButtonOf(d, "_betValueButton"));
+            Type(d, 1, 0, 0);
+            CurrencyUtils.AddMoneyCount(-4950);
+            d.Setup(Currency.Bitcoin);
+            Assert.Equal("x1.13 x1.47 $73", shown() + " " + TextOf(d, "_gainText"));
             Click(Switch(d, "_riseForecastBack"));
             Click(buttons[0].GetComponent<Button>());
             Assert.Equal("x1.01 x1.31", shown());
