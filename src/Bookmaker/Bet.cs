@@ -165,14 +165,14 @@ namespace Branovia.BitcoinDealer.App.Bookmaker
         {
             if (value != 0 && !HashHelper.GetHash(GetStringForHash(value)).Equals(hash))
             {
-                string gettedHash = hash;
+                string storedHash = hash;
                 string correctHash = HashHelper.GetHash(GetStringForHash(value));
 
                 resetValueHandler();
 
                 BitcoinStaticContainer.BitcoinDataHelper.Save(this);
 
-                throw new SystemException("[ERROR] Value corrupted : v=" + value + "; h=" + gettedHash + "; ch=" + correctHash + ";");
+                throw new SystemException("[ERROR] Value corrupted : v=" + value + "; h=" + storedHash + "; ch=" + correctHash + ";");
             }
         }
 

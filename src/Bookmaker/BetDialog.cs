@@ -87,17 +87,17 @@ namespace Branovia.BitcoinDealer.App.Bookmaker
         private void Awake()
         {
             _betDurationButtons = GetComponentsInChildren<BetDurationButton>().ToList();
-            foreach (var bdb in _betDurationButtons)
+            foreach (var durationButton in _betDurationButtons)
             {
-                // The lambda captures the foreach variable bdb. In C# 5 and later that is a fresh
-                // variable per iteration, so each button reports its own Duration.
-                bdb.GetComponent<Button>().onClick.AddListener(() =>
+                // The lambda captures the foreach variable durationButton. In C# 5 and later that is
+                // a fresh variable per iteration, so each button reports its own Duration.
+                durationButton.GetComponent<Button>().onClick.AddListener(() =>
                 {
-                    SetBetDuration(bdb.Duration);
+                    SetBetDuration(durationButton.Duration);
                 });
             }
 
-            _exactForecastCoefficient.text = 10.ToString(CoefficientFormat);
+            _exactForecastCoefficient.text = BetUtils.ExactRateCoefficient.ToString(CoefficientFormat);
             // The exact forecast accepts whole numbers from 0 to 1,000,000. Setup later seeds it
             // with the current rate.
             _chooseExactForecastView.Setup(1,0,1000000,null);
@@ -116,13 +116,13 @@ namespace Branovia.BitcoinDealer.App.Bookmaker
             {
                 SetBetType(BetType.Rise);
             });
-            _riseForecastCoefficient.text = 1.30.ToString(CoefficientFormat);
+            _riseForecastCoefficient.text = BetUtils.RiseCoefficient.ToString(CoefficientFormat);
 
             _fallForecastBack.GetComponent<Button>().onClick.AddListener(() =>
             {
                 SetBetType(BetType.Fall);
             });
-            _fallForecastCoefficient.text = 1.35.ToString(CoefficientFormat);
+            _fallForecastCoefficient.text = BetUtils.FallCoefficient.ToString(CoefficientFormat);
 
             // The stake's upper limit is the money held; Setup refreshes it each time the dialog
             // is set up.

@@ -116,31 +116,31 @@ namespace Branovia.BitcoinDealer.App.Bookmaker
 
         private static string GetRequestUrl(string baseUrl, Currency currency, long time)
         {
-            var curencyTicker = string.Empty;
+            var currencyTicker = string.Empty;
             switch (currency)
             {
                 case Currency.Bitcoin:
-                    curencyTicker = "BTC";
+                    currencyTicker = "BTC";
                     break;
                 case Currency.Ethereum:
-                    curencyTicker = "ETH";
+                    currencyTicker = "ETH";
                     break;
                 case Currency.Litecoin:
-                    curencyTicker = "LTC";
+                    currencyTicker = "LTC";
                     break;
                 case Currency.Dash:
-                    curencyTicker = "DASH";
+                    currencyTicker = "DASH";
                     break;
                 case Currency.Monero:
-                    curencyTicker = "XMR";
+                    currencyTicker = "XMR";
                     break;
                 case Currency.Dollar:
-                    curencyTicker = "USD";
+                    currencyTicker = "USD";
                     break;
                 default:
                     throw new ArgumentOutOfRangeException("currency", currency, null);
             }
-            return string.Format(baseUrl, curencyTicker, UnixTimeFromTicks( time));
+            return string.Format(baseUrl, currencyTicker, UnixTimeFromTicks( time));
         }
 
         public static bool GetRateFromJsonData(string data, long time, long maxDiffInterval, out long rate)

@@ -54,16 +54,16 @@ namespace Branovia.BitcoinDealer.App.Exchange
 
         public void SetupView(int i, GameObject itemObject)
         {
-            var bruv = itemObject.GetComponent<BookmakerRateUpdateView>();
+            var rateUpdateView = itemObject.GetComponent<BookmakerRateUpdateView>();
             if (i < _rateUpdates.Count)
             {
-                bruv.Setup(_rateUpdates[i]);
+                rateUpdateView.Setup(_rateUpdates[i]);
             }
             else
             {
                 // A null setup blanks a row that is being reused, so it does not keep showing an
                 // old change.
-                bruv.Setup(null);
+                rateUpdateView.Setup(null);
             }
         }
     }
