@@ -23,9 +23,9 @@ namespace Branovia.BitcoinDealer.App.DataSaving
     {
         #region Fields
 
-        private const string Update000400Processsed = "BitcoinDataHelper_update_000400_processsed";
-        private const string Update000403Processsed = "BitcoinDataHelper_update_000403_processsed";
-        private const string Update000500Processsed = "BitcoinDataHelper_update_000500_processsed";
+        private const string Update000400Processed = "BitcoinDataHelper_update_000400_processsed";
+        private const string Update000403Processed = "BitcoinDataHelper_update_000403_processsed";
+        private const string Update000500Processed = "BitcoinDataHelper_update_000500_processsed";
         private readonly IDictionary<int, InventoryFarm> _inventoryFarms = new Dictionary<int, InventoryFarm>();
         private readonly IDictionary<int, FarmSlotState> _slotStates = new Dictionary<int, FarmSlotState>();
         private readonly IDictionary<int, OrderData> _orderDatas = new Dictionary<int, OrderData>();
@@ -841,24 +841,24 @@ namespace Branovia.BitcoinDealer.App.DataSaving
             changes.Sort((rc1, rc2) => rc1.Time > rc2.Time ? 1 : (rc1.Time == rc2.Time ? 0 : -1));
             foreach (var currency in CurrencyItem.Cryptocurrencies)
             {
-                var crptocurrencyChanges = changes.Where(c => c.Currency == currency).ToList();
+                var cryptocurrencyChanges = changes.Where(c => c.Currency == currency).ToList();
                 // Each cryptocurrency keeps only its ten newest rate changes. Currencies with ten
                 // or fewer are left as they are.
-                if (crptocurrencyChanges.Count > 10)
+                if (cryptocurrencyChanges.Count > 10)
                 {
                     // Take the last ten entries. With 15 entries, indices 5 to 14 are kept, and
                     // index 5 becomes the oldest kept change.
-                    crptocurrencyChanges = crptocurrencyChanges.GetRange(crptocurrencyChanges.Count - 10, 10);
-                    // After GetRange, index 0 is the oldest of the kept ten, not the newest. Its
-                    // Time is the cutoff for removal.
-                    var latestChange = crptocurrencyChanges[0];
-                    Data.DeleteAll(latestChange, false, new List<Library.Collections.Tuple<string, object>>
+                    cryptocurrencyChanges = cryptocurrencyChanges.GetRange(cryptocurrencyChanges.Count - 10, 10);
+                    // After GetRange, index 0 is the oldest of the kept ten. Its Time is the
+                    // cutoff for removal.
+                    var oldestKeptChange = cryptocurrencyChanges[0];
+                    Data.DeleteAll(oldestKeptChange, false, new List<Library.Collections.Tuple<string, object>>
                     {
                         new Library.Collections.Tuple<string, object>("Currency", currency)
                     });
                     // This drops the older entries from the in-memory list as well, so the cache
                     // matches the trimmed history. Entries with the same Time as the cutoff stay.
-                    changes.RemoveAll(change => change.Currency == currency && change.Time < latestChange.Time);
+                    changes.RemoveAll(change => change.Currency == currency && change.Time < oldestKeptChange.Time);
                 }
             }
 
@@ -900,7 +900,7 @@ namespace Branovia.BitcoinDealer.App.DataSaving
             return _shopSlotStates.Values.ToList();
         }
 
-        public ShopSlotState GetShoplotState(ShopSlot slot)
+        public ShopSlotState GetShopSlotState(ShopSlot slot)
         {
             if (_shopSlotStates.ContainsKey(slot))
             {
@@ -920,7 +920,7 @@ namespace Branovia.BitcoinDealer.App.DataSaving
         {
             // Each migration runs once. A stored flag above 0 marks it done, and it is set only
             // after every farm has been saved.
-            var processed = GetLong(Update000400Processsed);
+            var processed = GetLong(Update000400Processed);
             if (processed > 0)
                 return;
 
@@ -936,7 +936,7 @@ namespace Branovia.BitcoinDealer.App.DataSaving
                 // working time. With WorkingMoney 1000, WorkingTime 3600 and an old value of 1800,
                 // the new value is 1000*1800/3600 = 500. The math runs in double to avoid long
                 // overflow and integer rounding, and the cast to long drops any fraction.
-                farm.SetWorkingMoneyLeft((long) ((double) item.WorkingMoney.Value*(double) farm.GetWorkingMoneyLeft()/item.WorkingTime.Value));
+                farm.SetWorkingMoneyLeft((long) ((double) item.WorkingMoney.Value*farm.GetWorkingMoneyLeft()/item.WorkingTime.Value));
                 foreach (var counterType in Enum.GetValues(typeof (ElectricityUtils.CounterType)).Cast<ElectricityUtils.CounterType>())
                 {
                     // Electricity counters are reset to 0 here. This happens inside the farm loop,
@@ -946,12 +946,12 @@ namespace Branovia.BitcoinDealer.App.DataSaving
                 Save(farm);
             }
 
-            SetLong(Update000400Processsed, 1);
+            SetLong(Update000400Processed, 1);
         }
 
         private void Process000403UpdateIfNeed()
         {
-            var processed = GetLong(Update000403Processsed);
+            var processed = GetLong(Update000403Processed);
             if (processed > 0)
                 return;
 
@@ -963,12 +963,12 @@ namespace Branovia.BitcoinDealer.App.DataSaving
                 Save(farm);
             }
 
-            SetLong(Update000403Processsed, 1);
+            SetLong(Update000403Processed, 1);
         }
 
         private void Process000500UpdateIfNeed()
         {
-            var processed = GetLong(Update000500Processsed);
+            var processed = GetLong(Update000500Processed);
             if (processed > 0)
                 return;
 
@@ -994,7 +994,7 @@ namespace Branovia.BitcoinDealer.App.DataSaving
                 }
             }
 
-            SetLong(Update000500Processsed, 1);
+            SetLong(Update000500Processed, 1);
         }
 
         #endregion

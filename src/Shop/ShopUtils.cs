@@ -159,7 +159,7 @@ namespace Branovia.BitcoinDealer.App.Shop
 
 		public static ShopSlotState GetSlotState(ShopSlot shopSlot)
 		{
-			return BitcoinStaticContainer.BitcoinDataHelper.GetShoplotState(shopSlot);
+			return BitcoinStaticContainer.BitcoinDataHelper.GetShopSlotState(shopSlot);
 		}
 
 		public static void SaveSlotState(ShopSlotState slotState)
