@@ -122,10 +122,7 @@ namespace Branovia.BitcoinDealer.App.Farming
                     Messenger.Broadcast("MessengerKeys_money_count_changed");
                 }
                 // The flag is cleared before Hide, because Hide refuses to close while forced.
-                if (_forced)
-                {
-                    _forced = false;
-                }
+                _forced = false;
                 Hide();
             }
             else

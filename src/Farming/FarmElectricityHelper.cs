@@ -113,15 +113,15 @@ namespace Branovia.BitcoinDealer.App.Farming
         }
 
         private bool UpdateElectricityUsage(
-            long nowGameTime, long updateTime, long electricityConsumtion, ElectricityUtils.CounterType counterType)
+            long nowGameTime, long updateTime, long electricityConsumption, ElectricityUtils.CounterType counterType)
         {
             long gameTimeInterval = nowGameTime - updateTime;
             // Divides game ticks by one hour (36e9 ticks) and multiplies by micro-W to get
             // micro-Wh; example: 1e6 micro-W for one hour gives 1e6 micro-Wh.
-            long electricity = (long)(((double)gameTimeInterval / 36000000000) * electricityConsumtion);
+            long electricity = (long)(((double)gameTimeInterval / 36000000000) * electricityConsumption);
             // When the result truncates to zero, the update time stays put, so short intervals add
             // up instead of being lost; with no draw there is nothing to add up, so time moves on.
-            if (electricity > 0 || electricityConsumtion == 0)
+            if (electricity > 0 || electricityConsumption == 0)
             {
                 ElectricityUtils.AddUsedCount (counterType, electricity);
                 ElectricityUtils.SetUpdateTime(counterType, nowGameTime);

@@ -21,7 +21,7 @@ namespace Branovia.BitcoinDealer.App.Farming
         /// <summary>
         /// Seconds between saves of in-game time to prefs.
         /// </summary>
-        private const float UPDATE_FREQUENCY = 5;
+        private const float UpdateFrequency = 5;
 
         private bool _initialized;
 
@@ -43,7 +43,7 @@ namespace Branovia.BitcoinDealer.App.Farming
             _updateTimer += Time.deltaTime;
             // Periodic save limits how much game time a crash can lose; it closes the period at
             // the focus state's rate, as quitting does.
-            if (_updateTimer > UPDATE_FREQUENCY)
+            if (_updateTimer > UpdateFrequency)
             {
                 OnApplicationQuit();
                 _updateTimer = 0;

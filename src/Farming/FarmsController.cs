@@ -131,8 +131,8 @@ namespace Branovia.BitcoinDealer.App.Farming
                             {
                                 // The partial cycle is carried over so the next batch keeps its
                                 // head start instead of restarting from zero.
-                                long reminder = startGameTime % (Duration * FarmingCount);
-                                long newStartTime = nowGameTime - reminder;
+                                long remainder = startGameTime % (Duration * FarmingCount);
+                                long newStartTime = nowGameTime - remainder;
                                 _inventoryFarm.SetStartTime(newStartTime);
                             }
                             else
@@ -244,7 +244,7 @@ namespace Branovia.BitcoinDealer.App.Farming
         /// Views live in the loaded scene, so the reference is looked up again on every load and
         /// dropped on unload.
         /// </summary>
-        private void OnSceneLoaded(Scene scene, LoadSceneMode arg1)
+        private void OnSceneLoaded(Scene scene, LoadSceneMode mode)
         {
             _viewsController = FindObjectOfType<FarmViewsController>();
             UpdateFarmViews();
@@ -375,7 +375,7 @@ namespace Branovia.BitcoinDealer.App.Farming
 
         public void OnSellFarm(InventoryFarm farm)
         {
-            FarmingSlotData data = _slotDatas.Values.FirstOrDefault(data1 => data1.InventoryFarm == farm);
+            FarmingSlotData data = _slotDatas.Values.FirstOrDefault(slotData => slotData.InventoryFarm == farm);
             if (data != null)
             {
                 SetFarmToSlot(data.Slot, null);
