@@ -309,8 +309,7 @@ namespace Branovia.BitcoinDealer.App
                 .AddPositiveHandler(positiveHandler)
                 .AddNegativeHandler(negativeHandler);
             ShowDialog(dialogGameObject);
-            // Looks the component up again; it is the same component held in dialog.
-            return dialogGameObject.GetComponent<ThreeButtonDialog>();
+            return dialog;
         }
 
         public OfficeOrdersListDialog ShowOfficeOrdersDialog()

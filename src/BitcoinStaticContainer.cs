@@ -44,7 +44,7 @@ namespace Branovia.BitcoinDealer.App
         /// Count of launches since the rate prompt became eligible; set to -1 once the player
         /// accepts, which stops further prompts.
         /// </summary>
-        private const string RateQuestionCountePpref =
+        private const string RateQuestionCounterPref =
             "BitcoinCommonScene_rate_counter";
 
 
@@ -88,16 +88,16 @@ namespace Branovia.BitcoinDealer.App
                 DataHelper.SetLong(FirstRunTime, DateTime.UtcNow.Ticks);
             }
             // Prompts only after the Finish task is done and while the counter is not negative.
-            if (TaskUtils.IsTaskCompleted(Task.Finish) && BitcoinDataHelper.GetLong(RateQuestionCountePpref) >= 0)
+            if (TaskUtils.IsTaskCompleted(Task.Finish) && BitcoinDataHelper.GetLong(RateQuestionCounterPref) >= 0)
             {
-                long count = BitcoinDataHelper.AppendLong(RateQuestionCountePpref, 1);
+                long count = BitcoinDataHelper.AppendLong(RateQuestionCounterPref, 1);
                 // AppendLong returns the new count, so the prompt appears on launches 1, 11, 21
                 // and so on.
                 if (count % 10 == 1)
                 {
                     FindObjectOfType<BitcoinDialogContainer>().ShowRateDialog(delegate()
                     {
-                        BitcoinDataHelper.SetLong(RateQuestionCountePpref, -1);
+                        BitcoinDataHelper.SetLong(RateQuestionCounterPref, -1);
                         Application.OpenURL("https://play.google.com/store/apps/details?id=net.branovia.cryptodealer");
                     });
                 }
