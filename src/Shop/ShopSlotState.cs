@@ -8,10 +8,6 @@ namespace Branovia.BitcoinDealer.App.Shop
 	/// </summary>
 	public class ShopSlotState
 	{
-		public ShopSlotState()
-		{
-		}
-
 		[PrimaryKey]
 		public ShopSlot Slot { get; set; }
 		public FarmType FarmType { get; set; }

@@ -210,12 +210,12 @@ namespace Branovia.BitcoinDealer.App.Stats
 			var currencyView = itemObject.GetComponent<StatsCurrencyLineView>();
 
 			var currency = (i % 2 == 0) 
-				? _farmTypeItem.CurrencyData[(int)((float)i * 1.5f)].Currency
-				: _farmTypeItem.CurrencyData[Mathf.CeilToInt((float)i * 1.5f)].Currency;
+				? _farmTypeItem.CurrencyData[(int)(i * 1.5f)].Currency
+				: _farmTypeItem.CurrencyData[Mathf.CeilToInt(i * 1.5f)].Currency;
 			// Only even rows carry a second currency, and only if the next index exists. Otherwise
 			// it is Currency.None.
-			var secondaryCurrency = (i % 2 == 0) && ((int)((float)i * 1.5f) + 1 < _farmTypeItem.CurrencyData.Count) 
-				? _farmTypeItem.CurrencyData[(int)((float)i * 1.5f) + 1].Currency 
+			var secondaryCurrency = (i % 2 == 0) && ((int)(i * 1.5f) + 1 < _farmTypeItem.CurrencyData.Count) 
+				? _farmTypeItem.CurrencyData[(int)(i * 1.5f) + 1].Currency 
 				: Currency.None;
 			Currency currentCurrency = _farm.Currency;
 

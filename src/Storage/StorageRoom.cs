@@ -17,7 +17,7 @@ namespace Branovia.BitcoinDealer.App.Storage
 		/// int.MinValue marks a room with no screen, so it never matches a real screen number.
 		/// </summary>
 		private int _screenNumber = int.MinValue;
-		private int _prevSlotSlot = 0;
+		private int _prevSlot = 0;
 		private List<FarmView> _farmViews;
 
 		private void Awake()

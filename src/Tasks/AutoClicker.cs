@@ -36,14 +36,14 @@ namespace Branovia.BitcoinDealer.App.Tasks
 
 		void OnEnable()
 		{
-			StartCoroutine(TypeProgramm());
+			StartCoroutine(TypeProgram());
 		}
 
 		/// <summary>
 		/// Alternates the up and down images every _interval, so one full press takes 0.2 s with
 		/// the default. The loop only ends when the object is disabled.
 		/// </summary>
-		IEnumerator<WaitForSeconds> TypeProgramm()
+		IEnumerator<WaitForSeconds> TypeProgram()
 		{
 			for (;;)
 			{
