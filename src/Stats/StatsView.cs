@@ -122,8 +122,6 @@ namespace Branovia.BitcoinDealer.App.Stats
 				{
 					_onButton.gameObject.SetActive(true);
 					_offButton.gameObject.SetActive(false);
-					_timeLeftProgress.BackImage.sprite = _disabledBack;
-					_timeLeftProgress.ProgressImage.sprite = _disabledProgress;
 				}
 
 				_stateText.gameObject.SetActive(true);
@@ -169,21 +167,14 @@ namespace Branovia.BitcoinDealer.App.Stats
 				{
 					_timeLeftProgress.BackImage.sprite = progress > LowProgressThreshold ? _normalBack : _lowBack;
 					_timeLeftProgress.ProgressImage.sprite = progress > LowProgressThreshold ? _normalProgress : _lowProgress;
-				}
-				else
-				{
-					_timeLeftProgress.BackImage.sprite = _disabledBack;
-					_timeLeftProgress.ProgressImage.sprite = _disabledProgress;
-				}
-				
-				if (_farm.IsWorking())
-				{
 					// The "00" format pads to two digits, e.g. 0.42 shows "42%" and 1.0 shows
 					// "100%".
 					_stateText.SetExactText($"{progress*100f:00}%");
 				}
 				else
 				{
+					_timeLeftProgress.BackImage.sprite = _disabledBack;
+					_timeLeftProgress.ProgressImage.sprite = _disabledProgress;
 					_stateText.SetText("stats_dialog_not_active");
 				}
 
